@@ -596,7 +596,7 @@ namespace QualaTra.P123
 				}
 				else
 				{
-					formula.RankingType = 1;
+					formula.RankingType = this.radioRankingType1.Checked ? 1 : 2;
 				}
 				if (this.radioRankVs0.Checked)
 				{
