@@ -115,7 +115,7 @@ namespace Portfolio123
             if (password != null)
                 this.Password = password;
 
-            this.listener = new TcpListener(IPAddress.Any, port);
+            this.listener = new TcpListener(IPAddress.Loopback, port);
             this.listener.Start();
             this.Port = ((IPEndPoint)this.listener.LocalEndpoint).Port;
 

@@ -45,7 +45,7 @@ namespace Portfolio123
             Portfolio123Server server = new Portfolio123Server();
             server.Log = Console.Error;
             server.Start(port, user, password);
-            Console.WriteLine("Portfolio123 stand-in listening on http://0.0.0.0:" + server.Port.ToString(CultureInfo.InvariantCulture) + "/ (use http_proxy=" + server.ProxyAddress + "; user " + server.User + ")");
+            Console.WriteLine("Portfolio123 stand-in listening on " + server.ProxyAddress + " (use it as http_proxy; user " + server.User + ")");
             Console.Out.Flush();
 
             // Started in the background by scripts: no stdin, run until killed.

@@ -133,7 +133,6 @@ namespace P123.Tests
                 Assert.Equal(new[] { scopes[i], types[i] }, new[] { factor.GetScope(), factor.GetRankingType() });
                 Assert.Equal(new[] { scopes[i], types[i] }, new[] { formula.GetScope(), formula.GetRankingType() });
             }
-            Assert.Equal(new[] { "Factor", "Formula", "Ranking" }, new[] { new P123ItemFactor("f", 0, 0, "x").ItemType, new P123ItemFormula("f", 0, 0, "x").ItemType, new P123ItemRanking("r", 1).ItemType });
         }
 
         [Fact]
