@@ -18,21 +18,6 @@ namespace P123.Tests
     public class JobTests
     {
         #region helpers
-        private static List<string> Rows()
-        {
-            return Ui.Get(() => Ui.Control<XPTable.Models.TableModel>("tableModel1").Rows.Cast<XPTable.Models.Row>().Select(r => r.Cells[1].Text).ToList());
-        }
-
-        private static void CheckOnly(string name)
-        {
-            Ui.WaitFor(() => Rows().Contains(name), "the item in the list");
-            Ui.Do(() =>
-            {
-                foreach (XPTable.Models.Row row in Ui.Control<XPTable.Models.TableModel>("tableModel1").Rows)
-                    row.Cells[0].Checked = row.Cells[1].Text == name;
-            });
-        }
-
         private static DateTime LastSunday()
         {
             return DateTime.Today.AddDays(-(int)DateTime.Today.DayOfWeek);
@@ -185,12 +170,12 @@ namespace P123.Tests
             PlugIn.AddP123Item(new P123ItemRanking("List ranking", 102));
             Ui.OpenWindow();
             string[] ours = { "List factor", "List formula", "List ranking" };
-            Assert.Equal(ours, Rows().Intersect(ours));
+            Assert.Equal(ours, Ui.Rows().Intersect(ours));
 
             for (int type = 1; type <= 3; type++)
             {
                 Ui.Do(() => Ui.Control<ComboBox>("statusFilter_CB").SelectedIndex = type);
-                Assert.Equal(new[] { ours[type - 1] }, Rows().Intersect(ours));
+                Assert.Equal(new[] { ours[type - 1] }, Ui.Rows().Intersect(ours));
             }
 
             Ui.Do(() => Ui.Control<ComboBox>("statusFilter_CB").SelectedIndex = 0);
@@ -207,7 +192,7 @@ namespace P123.Tests
             Ui.OpenLoggedIn();
             P123ItemFactor item = new P123ItemFactor("Download factor", 1, 0, "ROE%TTM");
             PlugIn.AddP123Item(item);
-            CheckOnly("Download factor");
+            Ui.CheckOnly("Download factor");
             Ui.Do(() =>
             {
                 Ui.Control<DateTimePicker>("mDTP_HistoricalDate").Value = new DateTime(2024, 1, 1, 12, 0, 0);
@@ -237,14 +222,14 @@ namespace P123.Tests
             P123ItemRanking current = new P123ItemRanking("Missing current", 103);
             Ui.Call(current, "SetLastUpdateIfNewer", sunday);
             PlugIn.AddP123Item(current);
-            CheckOnly("Missing current");
+            Ui.CheckOnly("Missing current");
             Ui.Click("bGetMissingTickers");
             Assert.Equal("No download necessary. (All the data is up to date.)", Ui.Answer());
 
             P123ItemRanking behind = new P123ItemRanking("Missing behind", 103);
             Ui.Call(behind, "SetLastUpdateIfNewer", sunday.AddDays(-21));
             PlugIn.AddP123Item(behind);
-            Ui.WaitFor(() => Rows().Contains("Missing behind"), "the item in the list");
+            Ui.WaitFor(() => Ui.Rows().Contains("Missing behind"), "the item in the list");
             Ui.Do(() => Ui.Control<XPTable.Models.TableModel>("tableModel1").Rows.Cast<XPTable.Models.Row>().First(r => r.Cells[1].Text == "Missing behind").Cells[0].Checked = true);
             Ui.Click("bGetMissingTickers");
             Ui.WaitFor(() => Ui.Control<TextBox>("networkStatus_TB").Text == "Downloading completed.", "the download to end");
@@ -262,7 +247,7 @@ namespace P123.Tests
             Func<P123ItemInfo> open = () =>
             {
                 Ui.Do(() => Ui.Call(window, "SearchResult_CellMouseDown", null, new XPTable.Events.CellMouseEventArgs(
-                    new MouseEventArgs(MouseButtons.Right, 1, 0, 0, 0), Rows().IndexOf("Info formula"))));
+                    new MouseEventArgs(MouseButtons.Right, 1, 0, 0, 0), Ui.Rows().IndexOf("Info formula"))));
                 return (P123ItemInfo)Ui.WaitForForm(f => f is P123ItemInfo, "the item info");
             };
 
@@ -288,7 +273,7 @@ namespace P123.Tests
             info = open();
             Ui.Post(() => Ui.Field<Button>(info, "buttonDelete").PerformClick());
             Assert.Equal("Delete the item 'Info formula' and its data?", Ui.Answer(DialogResult.Yes));
-            Ui.WaitFor(() => !Rows().Contains("Info formula"), "the item to leave the list");
+            Ui.WaitFor(() => !Ui.Rows().Contains("Info formula"), "the item to leave the list");
 
             Assert.Null(PlugIn.GetP123Item(item.GetListItem()));
             Assert.Null(TableDatabase.GetDatabaseHeader("CE_Info_formula"));
@@ -314,9 +299,9 @@ namespace P123.Tests
 
             Ui.WaitFor(() => Ui.Control<ComboBox>("dataFeed_CB").Items.Contains("Value"), "the category in the filter");
             Ui.Do(() => Ui.Control<ComboBox>("dataFeed_CB").SelectedItem = "Value");
-            Assert.Equal(new[] { "Category factor" }, Rows());
+            Assert.Equal(new[] { "Category factor" }, Ui.Rows());
             Ui.Do(() => Ui.Control<ComboBox>("dataFeed_CB").SelectedItem = "None");
-            Assert.DoesNotContain("Category factor", Rows());
+            Assert.DoesNotContain("Category factor", Ui.Rows());
         }
 
         [Fact]

@@ -69,11 +69,9 @@ namespace P123.Tests
             Ui.OpenLoggedIn();
             Ui.Do(() => Ui.Control<NumericUpDown>("nMaxReq_Value").Value = 1);
             PlugIn.AddP123Item(new P123ItemRanking("Stopped ranking", 105));
-            Ui.WaitFor(() => Ui.Control<XPTable.Models.TableModel>("tableModel1").Rows.Cast<XPTable.Models.Row>().Any(r => r.Cells[1].Text == "Stopped ranking"), "the item in the list");
+            Ui.CheckOnly("Stopped ranking");
             Ui.Do(() =>
             {
-                foreach (XPTable.Models.Row row in Ui.Control<XPTable.Models.TableModel>("tableModel1").Rows)
-                    row.Cells[0].Checked = row.Cells[1].Text == "Stopped ranking";
                 Ui.Control<DateTimePicker>("mDTP_HistoricalDate").Value = new DateTime(2023, 1, 1, 12, 0, 0);
                 Ui.Control<DateTimePicker>("itemDate_DTP").Value = new DateTime(2023, 6, 30, 12, 0, 0);
             });
@@ -96,12 +94,7 @@ namespace P123.Tests
             Ui.OpenLoggedIn();
             Ui.Do(() => Ui.Control<TextBox>("password_TB").Text = "wrong");
             PlugIn.AddP123Item(new P123ItemFactor("Refused factor", 1, 0, "Beta3Y"));
-            Ui.WaitFor(() => Ui.Control<XPTable.Models.TableModel>("tableModel1").Rows.Cast<XPTable.Models.Row>().Any(r => r.Cells[1].Text == "Refused factor"), "the item in the list");
-            Ui.Do(() =>
-            {
-                foreach (XPTable.Models.Row row in Ui.Control<XPTable.Models.TableModel>("tableModel1").Rows)
-                    row.Cells[0].Checked = row.Cells[1].Text == "Refused factor";
-            });
+            Ui.CheckOnly("Refused factor");
 
             Ui.Click("startDownload_BT");
 

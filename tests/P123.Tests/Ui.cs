@@ -141,6 +141,23 @@ namespace P123.Tests
             return Field<T>(Window, field);
         }
 
+        /// <summary>the names of the items in the window's list</summary>
+        public static List<string> Rows()
+        {
+            return Get(() => Control<XPTable.Models.TableModel>("tableModel1").Rows.Cast<XPTable.Models.Row>().Select(r => r.Cells[1].Text).ToList());
+        }
+
+        /// <summary>waits for the item in the window's list and ticks it alone</summary>
+        public static void CheckOnly(string name)
+        {
+            WaitFor(() => Rows().Contains(name), "the item in the list");
+            Do(() =>
+            {
+                foreach (XPTable.Models.Row row in Control<XPTable.Models.TableModel>("tableModel1").Rows)
+                    row.Cells[0].Checked = row.Cells[1].Text == name;
+            });
+        }
+
         /// <summary>clicks a button of the window as its user does: on its tab, which is selected first</summary>
         public static void Press(string button)
         {
