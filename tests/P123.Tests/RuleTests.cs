@@ -103,6 +103,19 @@ namespace P123.Tests
         }
 
         [Fact]
+        public void Download_TellsOfErrorsInSavingOnlyWhenThereWereSome()
+        {
+            P123Download download = new P123Download(null, null);
+            List<string> shown = new List<string>();
+            download.SetProgress += (text, detail, maximum, value) => shown.Add(text);
+
+            Ui.Call(download, "dataList_AddToDataTableProgress", null, new AddToDataTableProgressEventArgs(null, false));
+            Assert.Empty(shown);
+            Ui.Call(download, "dataList_AddToDataTableProgress", null, new AddToDataTableProgressEventArgs(null, true));
+            Assert.Equal(new[] { "There are errors occurred during saving data." }, shown);
+        }
+
+        [Fact]
         public void GetRankings_TakesTheFirstIdOfARepeatedName_SkipsLinksThatAreNotRankings()
         {
             string html = "<ul><li><a href=\"/app/ranking?rankid=5\">Value</a></li><li><a href=\"/app/ranking?rankid=6\">Value</a></li>" +

@@ -425,7 +425,7 @@ namespace QualaTra.P123
         {
             if (e.Symbol == null)
             {
-                if (this.SetProgress != null)
+                if (e.IsErrors && this.SetProgress != null)
                     this.SetProgress("There are errors occurred during saving data.", "Completed", -1, -1);
             }
             else
