@@ -6,13 +6,9 @@ namespace XPTable.Models
     public class CheckBoxColumn : Column
     {
         #region internal method(s)
-        internal override DataGridViewColumn CreateGridColumn()
+        internal override DataGridViewColumn NewGridColumn()
         {
-            DataGridViewColumn column = new DataGridViewCheckBoxColumn();
-            column.HeaderText = this.Text;
-            column.Width = this.Width;
-            column.SortMode = DataGridViewColumnSortMode.NotSortable;
-            return column;
+            return new DataGridViewCheckBoxColumn();
         }
 
         internal override object GetValue(Cell cell)

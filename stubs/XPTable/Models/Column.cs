@@ -31,13 +31,21 @@ namespace XPTable.Models
         /// <summary>
         /// creates the grid column that shows this column
         /// </summary>
-        internal virtual DataGridViewColumn CreateGridColumn()
+        internal DataGridViewColumn CreateGridColumn()
         {
-            DataGridViewColumn column = new DataGridViewTextBoxColumn();
+            DataGridViewColumn column = this.NewGridColumn();
             column.HeaderText = this.Text;
             column.Width = this.Width;
             column.SortMode = DataGridViewColumnSortMode.NotSortable;
             return column;
+        }
+
+        /// <summary>
+        /// the kind of grid column that shows this column
+        /// </summary>
+        internal virtual DataGridViewColumn NewGridColumn()
+        {
+            return new DataGridViewTextBoxColumn();
         }
 
         /// <summary>
