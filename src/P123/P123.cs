@@ -1883,7 +1883,7 @@ namespace QualaTra.P123
                     _Funds = new FundFactorsClass();
                     this.BeginInvoke((MethodInvoker)OnFactorsCreated);
 
-                    string html = LoadPage(StringTable.GetString(2013247945), StringTable.GetString(2013247781) + login_TB.Text + StringTable.GetString(2013247752) + password_TB.Text + StringTable.GetString(2013247870), StringTable.GetString(2013247835));
+                    string html = LoadPage(StringTable.GetString(2013247945), StringTable.GetString(2013247781) + Uri.EscapeDataString(login_TB.Text) + StringTable.GetString(2013247752) + Uri.EscapeDataString(password_TB.Text) + StringTable.GetString(2013247870), StringTable.GetString(2013247605));
 
                     if (html.Contains(StringTable.GetString(2013247662)))
                     {
@@ -1902,7 +1902,10 @@ namespace QualaTra.P123
                         this.BeginInvoke((MethodInvoker)OnLoggedIn);
 
                         LoadPage(StringTable.GetString(2013247727), String.Empty, StringTable.GetString(2013247605));
-                        tvRankings.Nodes[2].Text = StringTable.GetString(2013243409);
+                        this.BeginInvoke((MethodInvoker)(() =>
+                        {
+                            tvRankings.Nodes[2].Text = StringTable.GetString(2013243409);
+                        }));
 
                         this.BeginInvoke((MethodInvoker)OnRankingsRequested);
 

@@ -280,7 +280,7 @@ namespace Portfolio123
                 switch (path)
                 {
                     case "/index.jsp":
-                        return this.LogIn(query, out cookie);
+                        return this.LogIn(ParseForm(body), out cookie);
                     case "/app/system-activity":
                         return session == null ? LoginPage(null) : this.SystemActivity(session, query, body);
                     case "/app/centerview/dataranklist":
@@ -322,13 +322,13 @@ namespace Portfolio123
             return null;
         }
 
-        private string LogIn(Dictionary<string, string> query, out string cookie)
+        private string LogIn(Dictionary<string, string> form, out string cookie)
         {
             cookie = null;
-            string user = Get(query, "txtUserName");
+            string user = Get(form, "txtUserName");
             if (user == null)
                 return LoginPage(null);
-            if (user != this.User || Get(query, "txtPassword") != this.Password)
+            if (user != this.User || Get(form, "txtPassword") != this.Password)
                 return LoginPage(LoginFailedText);
 
             lock (this.sync)
@@ -465,7 +465,7 @@ namespace Portfolio123
             return Page("Log In",
                 "<h1>Please log in</h1>\n" +
                 (message == null ? string.Empty : "<p class=\"error\">" + message + "</p>\n") +
-                "<form method=\"get\" action=\"/index.jsp\">\n" +
+                "<form method=\"post\" action=\"/index.jsp\">\n" +
                 "<input type=\"text\" name=\"txtUserName\"/> <input type=\"password\" name=\"txtPassword\"/>\n" +
                 "<input type=\"submit\" name=\"Submit\" value=\"CLICK HERE TO LOG IN\"/>\n" +
                 "</form>\n" +

@@ -90,6 +90,28 @@ namespace P123.Tests
             Assert.Equal(Ui.Site.Rankings.Select(r => r.Value), nodes());
             Assert.True(Ui.Get(() => Ui.Control<TreeView>("tvRankings").CheckBoxes));
 
+            // a password with reserved characters logs in, sent in no address, with the window's thread busy meanwhile
+            Ui.SetSitePassword("p&ss word+1");
+            try
+            {
+                List<string> addresses = Ui.Addresses(() =>
+                {
+                    Ui.Do(() =>
+                    {
+                        Ui.Control<TextBox>("password_TB").Text = "p&ss word+1";
+                        Ui.Press("btnAskRanking_BT");
+                        System.Threading.Thread.Sleep(1000);
+                    });
+                    Ui.WaitFor(() => Ui.Control<Button>("btnAskRanking_BT").Enabled, "the rankings to load");
+                });
+                Assert.Equal(Ui.Site.Rankings.Select(r => r.Value), nodes());
+                Assert.DoesNotContain(addresses, a => a.Contains("txtPassword"));
+            }
+            finally
+            {
+                Ui.SetSitePassword(Ui.Password);
+            }
+
             Ui.Do(() =>
             {
                 Ui.Control<TextBox>("password_TB").Text = "wrong";
@@ -199,8 +221,11 @@ namespace P123.Tests
                 Ui.Control<DateTimePicker>("itemDate_DTP").Value = new DateTime(2024, 1, 20, 12, 0, 0);
             });
 
-            Ui.Click("startDownload_BT");
-            Ui.WaitFor(() => Ui.Control<TextBox>("networkStatus_TB").Text == "Downloading completed.", "the download to end");
+            List<string> addresses = Ui.Addresses(() =>
+            {
+                Ui.Click("startDownload_BT");
+                Ui.WaitFor(() => Ui.Control<TextBox>("networkStatus_TB").Text == "Downloading completed.", "the download to end");
+            });
 
             Assert.Equal(new DateTime(2024, 1, 14), item.LastUpdate.Date);
             string key = Portfolio123Server.CustomKey("factor", "Min - Max", null, "Sector", "ROE%TTM");
@@ -212,6 +237,19 @@ namespace P123.Tests
                     Assert.Equal((float)Portfolio123Server.ComputeValue(key, date, ticker.Key, "0", "0", "0"), Convert.ToSingle(stored[date]));
                 Assert.True(TickerManagement.IsTickerExist(ticker.Key));
             }
+            Assert.DoesNotContain(addresses, a => a.Contains("txtPassword"));
+
+            // the network down for the last Sunday's table: the download ends with errors and keeps the Sunday that came
+            P123ItemRanking broken = new P123ItemRanking("Download broken", 103);
+            PlugIn.AddP123Item(broken);
+            Ui.CheckOnly("Download broken");
+            Ui.WithNetworkDown(address => Uri.UnescapeDataString(address.Query).Contains("R=1/14/2024"), () =>
+            {
+                Ui.Click("startDownload_BT");
+                Ui.WaitFor(() => Ui.Control<TextBox>("networkStatus_TB").Text == "Downloading completed. With errors.", "the download to end");
+            });
+            Assert.Equal(new[] { new DateTime(2024, 1, 7) }, Ui.Stored("CE_Download_broken", Ui.Site.Tickers[0].Key).Keys);
+            Assert.Equal(new DateTime(2024, 1, 7), broken.LastUpdate.Date);
         }
 
         [Fact]

@@ -89,7 +89,7 @@ namespace P123.Tests
         }
 
         [Fact]
-        public void Download_WithAWrongLogin_FindsNoBaseRankingAndSaysSo()
+        public void Download_WithAWrongLogin_FindsNoBaseRankingAndSaysSo_WithTheSiteUnreachableSaysItCannotLogIn()
         {
             Ui.OpenLoggedIn();
             Ui.Do(() => Ui.Control<TextBox>("password_TB").Text = "wrong");
@@ -100,6 +100,15 @@ namespace P123.Tests
 
             Assert.Equal("Cannot find a ranking \"Probalbility to be top rank (Days)\".", Ui.Answer());
             Assert.Null(TableDatabase.GetDatabaseHeader("CE_Refused_factor"));
+
+            // the site unreachable: the download says so and ends
+            Ui.WithNetworkDown(address => true, () =>
+            {
+                Ui.Click("startDownload_BT");
+                Assert.Equal("Cannot log in to Portfolio123.", Ui.Answer());
+                Ui.WaitFor(() => Ui.Control<Button>("startDownload_BT").Text == "Start download", "the download to end");
+            });
+            Assert.Empty(Ui.Host.Tasks);
         }
 
         [Fact]

@@ -207,6 +207,72 @@ namespace P123.Tests
         }
         #endregion
 
+        #region the site
+        /// <summary>changes the password of the site's account</summary>
+        public static void SetSitePassword(string password)
+        {
+            typeof(Portfolio123Server).GetProperty("Password").SetValue(Site, password);
+        }
+
+        /// <summary>the addresses (path and query) that the site was asked for while the action ran</summary>
+        public static List<string> Addresses(Action action)
+        {
+            StringWriter log = new StringWriter();
+            Site.Log = TextWriter.Synchronized(log);
+            try
+            {
+                action();
+            }
+            finally
+            {
+                Site.Log = null;
+            }
+            return log.ToString().Split('\n').Where(line => line.Contains(" /")).Select(line => line.Split(' ')[1]).ToList();
+        }
+
+        /// <summary>runs the action with the network down for the site's addresses that match: they are refused</summary>
+        public static void WithNetworkDown(Func<Uri, bool> down, Action action)
+        {
+            WebRequest.DefaultWebProxy = new DownProxy(down);
+            try
+            {
+                action();
+            }
+            finally
+            {
+                WebRequest.DefaultWebProxy = new WebProxy(Site.ProxyAddress);
+            }
+        }
+
+        /// <summary>the proxy setting: the site for the addresses that are up, a closed port for the others</summary>
+        private sealed class DownProxy : IWebProxy
+        {
+            private readonly Func<Uri, bool> down;
+            private readonly Uri closed;
+
+            public DownProxy(Func<Uri, bool> down)
+            {
+                this.down = down;
+                System.Net.Sockets.TcpListener listener = new System.Net.Sockets.TcpListener(IPAddress.Loopback, 0);
+                listener.Start();
+                this.closed = new Uri("http://127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port);
+                listener.Stop();
+            }
+
+            public ICredentials Credentials { get; set; }
+
+            public Uri GetProxy(Uri destination)
+            {
+                return this.down(destination) ? this.closed : new Uri(Site.ProxyAddress);
+            }
+
+            public bool IsBypassed(Uri host)
+            {
+                return false;
+            }
+        }
+        #endregion
+
         /// <summary>the values that the host's database holds for a field of a ticker, by date</summary>
         public static SortedDictionary<DateTime, object> Stored(string database, string ticker)
         {

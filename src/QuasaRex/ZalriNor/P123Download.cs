@@ -18,6 +18,7 @@ namespace QualaTra.P123
     public class P123Download
     {
         private int intError;
+        private int intPageError;
         private List<KeyValuePair<P123Item, DateTime>> downloadList;
         private int currPos;
         private TickersData dataList;
@@ -149,10 +150,14 @@ namespace QualaTra.P123
             string html = Query(
                 "http://www.portfolio123.com/index.jsp",
                 "Submit=CLICK+HERE+TO+LOG+IN&txtUserName=" + Uri.EscapeDataString(P123.Data.Login ?? string.Empty) + "&txtPassword=" + Uri.EscapeDataString(P123.Data.Password ?? string.Empty) + "&ref=",
-                "get"
+                "post"
             );
             if (html == string.Empty)
+            {
+                Stop();
+                MessageBox.Show(StringTable.GetString(2013248193));
                 return false;
+            }
 
             GetRankingId();
             if (rankingId == 0)
@@ -342,30 +347,27 @@ namespace QualaTra.P123
             try
             {
                 this.currPos++;
-                if (!bError)
+                bool bNeedToSave = false;
+                if (currPos < downloadList.Count)
                 {
-                    bool bNeedToSave = false;
-                    if (currPos < downloadList.Count)
-                    {
-                        if ((object)previousKey != (object)downloadList[currPos].Key)
-                            bNeedToSave = true;
-                    }
-                    if (currPos == downloadList.Count)
+                    if ((object)previousKey != (object)downloadList[currPos].Key)
                         bNeedToSave = true;
+                }
+                if (currPos == downloadList.Count)
+                    bNeedToSave = true;
 
-                    if (dataList.LastDownloadedDate < header.date)
-                        dataList.LastDownloadedDate = header.date;
+                if (!bError && dataList.LastDownloadedDate < header.date)
+                    dataList.LastDownloadedDate = header.date;
 
-                    if (bNeedToSave)
-                    {
-                        SaveData(true);
+                if (bNeedToSave)
+                {
+                    SaveData(true);
 
-                        if (SetProgress != null)
-                            SetProgress(string.Empty, "Waiting for " + P123.Data.WaitBetweenItems + " seconds...", -1, -1);
-                        Thread.Sleep(P123.Data.WaitBetweenItems * 1000);
-                        if (SetProgress != null)
-                            SetProgress(string.Empty, "Beging next download...", -1, -1);
-                    }
+                    if (SetProgress != null)
+                        SetProgress(string.Empty, "Waiting for " + P123.Data.WaitBetweenItems + " seconds...", -1, -1);
+                    Thread.Sleep(P123.Data.WaitBetweenItems * 1000);
+                    if (SetProgress != null)
+                        SetProgress(string.Empty, "Beging next download...", -1, -1);
                 }
                 this.LoadPageComplete -= new LoadPageComplete(OnPageComplete);
                 DownloadData2();
@@ -681,12 +683,14 @@ namespace QualaTra.P123
             }
             catch (WebException)
             {
-                intError++;
-                if(intError < 5)
+                intPageError++;
+                if(intPageError < 5)
                 {
-                    General.WriteLine(LogType.File, LogLevel.Detail, "Faile to connect. Trying: " + intError);
+                    General.WriteLine(LogType.File, LogLevel.Detail, "Faile to connect. Trying: " + intPageError);
                     DownloadThreadProc(state);
                 }
+                else if (this.LoadPageComplete != null)
+                    LoadPageComplete(content.header, true);
             }		
             catch (Exception ex)
             {
@@ -696,7 +700,7 @@ namespace QualaTra.P123
             }
             finally
             {
-                intError = 0;
+                intPageError = 0;
                 if (userResp != null) userResp.Close();
                 if (userStream != null) userStream.Close();
                 if (strReader != null) strReader.Close();
