@@ -411,7 +411,7 @@ namespace QualaTra.P123
             // 
             // tutorial_BT
             // 
-            this.tutorial_BT.Image = (System.Drawing.Image)Resources2.GetBitmapFour();
+            this.tutorial_BT.Image = Properties.Resources.GetTutorialBitmap();
             this.tutorial_BT.Location = new System.Drawing.Point(3, 159);
             this.tutorial_BT.Name = StringTable.GetString(2013245487);
             this.tutorial_BT.Size = new System.Drawing.Size(25, 23);

@@ -1,15 +1,15 @@
 namespace QualaTra.P123.Properties
 {
     /// <summary>
-    /// the resources of the plug-in, read through the resource manager of Resources2
+    /// the resources of the plug-in, read through its resource manager
     /// </summary>
-    internal class Resources
+    internal partial class Resources
     {
         internal static string P123Ranking
         {
             get
             {
-                return Resources2.GetResourceManager().GetString("P123Ranking", Resources2.GetResourceCulture());
+                return Resources.GetResourceManager().GetString("P123Ranking", Resources.GetResourceCulture());
             }
         }
     }

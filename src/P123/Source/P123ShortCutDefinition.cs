@@ -30,7 +30,7 @@ namespace QualaTra.P123
 
         public Image GetIcon()
         {
-            return Resources2.GetBitmapThree();
+            return Resources.GetDownloadBitmap();
         }
 
         public List<DragDropClassItem> OnDragWidget(ShortCutWidget widget)
@@ -51,7 +51,7 @@ namespace QualaTra.P123
             {
                 P123Item temp1 = PlugIn.P123Items.ShowDialogBoxLoadItem(out cancel);
                 if (temp1 != null)
-                    return new ShortCutWidget(temp1.Name, Resources2.GetBitmapThree(), "P123", temp1.GetListItem());
+                    return new ShortCutWidget(temp1.Name, Resources.GetDownloadBitmap(), "P123", temp1.GetListItem());
             }
             else
             {

@@ -29,7 +29,7 @@ namespace QualaTra.P123
 
         #region Public API functions
         public static ListItems<P123Item> P123Items = ListItems<P123Item>.Create(
-                "P123", "P123", "Easy administrative", 1.0, Resources2.GetBitmapOne(), true, false, false);
+                "P123", "P123", "Easy administrative", 1.0, Resources.GetListBitmap(), true, false, false);
 
         public static void OpenManager()
         {
