@@ -22,89 +22,88 @@ internal static class StringTable
 				StringTable.cache.TryGetValue(token, out result);
 				return result;
 			}
-			string text2;
+			string text;
 			lock (StringTable.cache)
 			{
-				if (StringTable.cache.TryGetValue(token, out text2))
+				if (StringTable.cache.TryGetValue(token, out text))
 				{
-					return text2;
+					return text;
 				}
 				if (StringTable.reader == null)
 				{
 					Assembly assembly = Assembly.GetExecutingAssembly();
 					StringTable.placeholderMode = false;
 					StringTable.reader = new BinaryReader(assembly.GetManifestResourceStream("\u2007\u2001\u2003\u2002\u2009\u2001\u200A\u2009\u2000\u2003\u2006\u200B\u2008"));
-					short num = (short)(StringTable.reader.ReadInt16() ^ -13531);
-					if (num == 0)
+					short keyCount = (short)(StringTable.reader.ReadInt16() ^ -13531);
+					if (keyCount == 0)
 					{
 						StringTable.keyLength = (short)(StringTable.reader.ReadInt16() ^ 15858);
 					}
 					else
 					{
-						StringTable.key = StringTable.reader.ReadBytes((int)num);
+						StringTable.key = StringTable.reader.ReadBytes(keyCount);
 					}
-					AssemblyName name = assembly.GetName();
-					StringTable.publicKeyToken = name.GetPublicKeyToken();
+					StringTable.publicKeyToken = assembly.GetName().GetPublicKeyToken();
 					if (StringTable.publicKeyToken != null && StringTable.publicKeyToken.Length == 0)
 					{
 						StringTable.publicKeyToken = null;
 					}
 				}
 				int position = token ^ 2013247929;
-				StringTable.reader.BaseStream.Position = (long)position;
-				byte[] array;
+				StringTable.reader.BaseStream.Position = position;
+				byte[] stringKey;
 				if (StringTable.key != null)
 				{
-					array = StringTable.key;
+					stringKey = StringTable.key;
 				}
 				else
 				{
-					short num3;
+					short stringKeyLength;
 					if (StringTable.keyLength == -1)
 					{
-						num3 = (short)(StringTable.reader.ReadInt16() ^ -10694 ^ position);
+						stringKeyLength = (short)(StringTable.reader.ReadInt16() ^ -10694 ^ position);
 					}
 					else
 					{
-						num3 = StringTable.keyLength;
+						stringKeyLength = StringTable.keyLength;
 					}
-					array = ((num3 != 0) ? StringTable.reader.ReadBytes((int)num3) : null);
+					stringKey = ((stringKeyLength != 0) ? StringTable.reader.ReadBytes(stringKeyLength) : null);
 				}
-				int num4 = StringTable.reader.ReadInt32() ^ position ^ 1037466305;
-				bool flag = (num4 & int.MinValue) != 0;
-				if (flag)
+				int byteCount = StringTable.reader.ReadInt32() ^ position ^ 1037466305;
+				bool isOneByte = (byteCount & int.MinValue) != 0;
+				if (isOneByte)
 				{
-					num4 &= int.MaxValue;
+					byteCount &= int.MaxValue;
 				}
-				byte[] input = Decryptor.Decrypt(array, StringTable.reader.ReadBytes(num4));
+				byte[] input = Decryptor.Decrypt(stringKey, StringTable.reader.ReadBytes(byteCount));
 				if ((StringTable.publicKeyToken != null) != StringTable.placeholderMode)
 				{
-					for (int i = 0; i < num4; i++)
+					for (int i = 0; i < byteCount; i++)
 					{
-						byte b = StringTable.publicKeyToken[i & 7];
-						b = (byte)(b << 3 | b >> 5);
-						input[i] = (byte)(input[i] ^ b);
+						byte tokenByte = StringTable.publicKeyToken[i & 7];
+						tokenByte = (byte)(tokenByte << 3 | tokenByte >> 5);
+						input[i] = (byte)(input[i] ^ tokenByte);
 					}
 				}
-				if (flag && !StringTable.placeholderMode)
+				if (isOneByte && !StringTable.placeholderMode)
 				{
-					char[] array2 = new char[num4];
-					for (int j = 0; j < num4; j++)
+					char[] chars = new char[byteCount];
+					for (int j = 0; j < byteCount; j++)
 					{
-						array2[j] = (char)input[j];
+						chars[j] = (char)input[j];
 					}
-					text2 = new string(array2);
+					text = new string(chars);
 				}
 				else
 				{
-					text2 = Encoding.Unicode.GetString(input, 0, input.Length);
+					text = Encoding.Unicode.GetString(input, 0, input.Length);
 				}
 				if (StringTable.placeholderMode)
 				{
-					text2 = (token + num4 ^ 936568).ToString("X");
+					text = (token + byteCount ^ 936568).ToString("X");
 				}
-				text2 = string.Intern(text2);
-				StringTable.cache.Add(token, text2);
+				text = string.Intern(text);
+				StringTable.cache.Add(token, text);
 				if (StringTable.cache.Count == 1240)
 				{
 					StringTable.reader.Close();
@@ -114,6 +113,6 @@ internal static class StringTable
 					StringTable.isComplete = true;
 				}
 			}
-			return text2;
+			return text;
 		}
 	}
