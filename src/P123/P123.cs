@@ -430,7 +430,7 @@ namespace QualaTra.P123
             this.bGetMissingTickers.TabIndex = 16;
             this.bGetMissingTickers.Text = StringTable.GetString(2013245565);
             this.bGetMissingTickers.UseVisualStyleBackColor = true;
-            this.bGetMissingTickers.Click += (e, o) => { TryDownloadAdvanced(); };
+            this.bGetMissingTickers.Click += (e, o) => { DownloadMissingDates(); };
             // 
             // updateItem_TB
             // 
@@ -946,7 +946,7 @@ namespace QualaTra.P123
             this.lbCatList.Name = StringTable.GetString(2013247451);
             this.lbCatList.Size = new System.Drawing.Size(268, 108);
             this.lbCatList.TabIndex = 0;
-            this.lbCatList.SelectedIndexChanged += new System.EventHandler(CATRankings_ListBoxSelectedIndexChanged);
+            this.lbCatList.SelectedIndexChanged += new System.EventHandler(CatList_SelectedIndexChanged);
             // 
             // lstResult
             // 
@@ -1432,10 +1432,7 @@ namespace QualaTra.P123
         private void P123_Load(object sender, EventArgs e)
         {
             Color barColor = Color.Red;
-            int red = barColor.R;
-            int green = barColor.G;
-            int blue = barColor.B;
-            int oleColor = ColorTranslator.ToOle(Color.FromArgb(red, green, blue));
+            int oleColor = ColorTranslator.ToOle(Color.FromArgb(barColor.R, barColor.G, barColor.B));
 
             adbar.BackColor = Color.Red;
             SendMessage(adbar.Handle.ToInt32(), PBM_SETBARCOLOR, 0, Color.FromArgb(10, 100, 100).ToArgb());
@@ -1452,13 +1449,13 @@ namespace QualaTra.P123
         #endregion
 
         #region Login and Data Retrieval
-        private void TryDownloadAdvanced()
+        private void DownloadMissingDates()
         {
             _downloader = new P123Download(_host, this);
 
-            _downloader.SetEnded += DwnladeOnSetEnded;
-            _downloader.SetStarted += DwnladeOnSetBegin;
-            _downloader.SetProgress += DwnladeOnSetProgress;
+            _downloader.SetEnded += DownloaderOnSetEnded;
+            _downloader.SetStarted += DownloaderOnSetStarted;
+            _downloader.SetProgress += DownloaderOnSetProgress;
 
             List<P123Item> items = new List<P123Item>();
 
@@ -1505,9 +1502,9 @@ namespace QualaTra.P123
             {
                 _downloader = new P123Download(_host, this);
 
-                _downloader.SetEnded += DwnladeOnSetEnded;
-                _downloader.SetStarted += DwnladeOnSetBegin;
-                _downloader.SetProgress += DwnladeOnSetProgress;
+                _downloader.SetEnded += DownloaderOnSetEnded;
+                _downloader.SetStarted += DownloaderOnSetStarted;
+                _downloader.SetProgress += DownloaderOnSetProgress;
 
                 List<P123Item> items = new List<P123Item>();
 
@@ -1544,22 +1541,22 @@ namespace QualaTra.P123
             }
         }
 
-        private void DwnladeOnSetProgress(string message, string sCurItem, int max, int curVal)
+        private void DownloaderOnSetProgress(string message, string sCurItem, int max, int curVal)
         {
-            ProgressReporter pc = new ProgressReporter();
+            ProgressReporter reporter = new ProgressReporter();
 
-            pc.statusMessage = message;
-            pc.detailMessage = sCurItem;
-            pc.maximum = max;
-            pc.value = curVal;
-            pc.owner = this;
+            reporter.statusMessage = message;
+            reporter.detailMessage = sCurItem;
+            reporter.maximum = max;
+            reporter.value = curVal;
+            reporter.owner = this;
 
             if (IsDisposed)
             {
                 return;
             }
 
-            System.Windows.Forms.MethodInvoker mi = pc.UpdateProgressUi;
+            System.Windows.Forms.MethodInvoker mi = reporter.UpdateProgressUi;
             if (InvokeRequired)
             {
                 this.Invoke(mi);
@@ -1576,7 +1573,7 @@ namespace QualaTra.P123
 
             if (MessageBox.Show(StringTable.GetString(2013244318), StringTable.GetString(2013247983), MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.Yes)
             {
-                bool okay = System.Threading.ThreadPool.QueueUserWorkItem(_downloader.SaveData_Stopped, true);
+                System.Threading.ThreadPool.QueueUserWorkItem(_downloader.SaveData_Stopped, true);
             }
             else
             {
@@ -1586,7 +1583,7 @@ namespace QualaTra.P123
             _downloader.UnhookHandlers();
         }
 
-        private void DwnladeOnSetBegin()
+        private void DownloaderOnSetStarted()
         {
             if (IsDisposed)
             {
@@ -1603,19 +1600,19 @@ namespace QualaTra.P123
             }
         }
 
-        private void DwnladeOnSetEnded(bool bStopped)
+        private void DownloaderOnSetEnded(bool bStopped)
         {
-            DownloadCompletion pc = new DownloadCompletion();
+            DownloadCompletion completion = new DownloadCompletion();
 
-            pc.succeeded = bStopped;
-            pc.owner = this;
+            completion.stopped = bStopped;
+            completion.owner = this;
 
             if (IsDisposed)
             {
                 return;
             }
 
-            System.Windows.Forms.MethodInvoker mi = pc.ShowDownloadIdle;
+            System.Windows.Forms.MethodInvoker mi = completion.ShowDownloadIdle;
 
             if (InvokeRequired)
             {
@@ -1721,13 +1718,13 @@ namespace QualaTra.P123
                         {
                             try
                             {
-                                string t1 = p.Substring(p.LastIndexOf(StringTable.GetString(2013248706)) + 1);
-                                int name = Convert.ToInt32(t1);
+                                string idText = p.Substring(p.LastIndexOf(StringTable.GetString(2013248706)) + 1);
+                                int rankingId = Convert.ToInt32(idText);
                                 if (ele.innerText != null)
                                 {
                                     if (!list.ContainsKey(ele.innerText))//this is to avoid errors if a ranking name had double values, this ensures the first one is the one with the ranking ID
                                     {
-                                        list.Add(ele.innerText, name);
+                                        list.Add(ele.innerText, rankingId);
                                     }
                                 }
                             }
@@ -1766,7 +1763,7 @@ namespace QualaTra.P123
         }
         #endregion
 
-        private void CfillRankings_LBFactorRankings()
+        private void FillFactorCategories()
         {
             lbCatList.Items.Clear();
             lstResult.Items.Clear();
@@ -1777,7 +1774,7 @@ namespace QualaTra.P123
             }
         }
 
-        private void CATRankings_ListBoxSelectedIndexChanged(object sender, EventArgs e)
+        private void CatList_SelectedIndexChanged(object sender, EventArgs e)
         {
             try
             {
@@ -1800,9 +1797,9 @@ namespace QualaTra.P123
 
         private void BtnSearch_Click(object sender, EventArgs e)
         {
-            if (!ChangeSearchCriteria())
+            if (!FindNextFactor())
             {
-                ChangeSearchCriteria();
+                FindNextFactor();
             }
         }
 
@@ -1810,7 +1807,7 @@ namespace QualaTra.P123
         {
             if (quickName_TB.Text.Trim() == String.Empty)
             {
-                DialogResult dr = MessageBox.Show(StringTable.GetString(2013244169), StringTable.GetString(2013247983), MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+                MessageBox.Show(StringTable.GetString(2013244169), StringTable.GetString(2013247983), MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
                 return;
             }
 
@@ -1836,7 +1833,7 @@ namespace QualaTra.P123
             }
         }
 
-        private bool ChangeSearchCriteria()
+        private bool FindNextFactor()
         {
             string sSearch = searchFormulas_TB.Text.ToLowerInvariant();
 
@@ -1876,7 +1873,7 @@ namespace QualaTra.P123
             tvRankings.Nodes.Clear();
             tvRankings.Nodes.Add(loadingNode);
 
-            Thread thd = new Thread(() =>
+            Thread thread = new Thread(() =>
             {
                 try
                 {
@@ -1896,8 +1893,8 @@ namespace QualaTra.P123
                     }
                     else
                     {
-                        RankingLoader ghtml = new RankingLoader();
-                        ghtml.owner = this;
+                        RankingLoader loader = new RankingLoader();
+                        loader.owner = this;
 
                         this.BeginInvoke((MethodInvoker)OnLoggedIn);
 
@@ -1910,9 +1907,9 @@ namespace QualaTra.P123
                         this.BeginInvoke((MethodInvoker)OnRankingsRequested);
 
                         html = LoadPage(StringTable.GetString(2013247598), String.Empty, StringTable.GetString(2013247605));
-                        ghtml.rankings = GetRankings(html);
+                        loader.rankings = GetRankings(html);
 
-                        this.BeginInvoke((MethodInvoker)ghtml.PopulateRankingNodes);
+                        this.BeginInvoke((MethodInvoker)loader.PopulateRankingNodes);
                     }
 
                     this.BeginInvoke((MethodInvoker)(() =>
@@ -1928,14 +1925,14 @@ namespace QualaTra.P123
 
             });
 
-            thd.IsBackground = true;
-            thd.Start();
+            thread.IsBackground = true;
+            thread.Start();
         }
 
         private void OnFactorsCreated()
         {
             tvRankings.Nodes.Add(StringTable.GetString(2013244149));
-            CfillRankings_LBFactorRankings();
+            FillFactorCategories();
         }
 
         private void OnLoggedIn()
@@ -1953,12 +1950,12 @@ namespace QualaTra.P123
         {
             dataFeed_CB.Items.Clear();
 
-            List<String> co = PlugIn.GetCategories();
+            List<String> categories = PlugIn.GetCategories();
 
-            co.Insert(0, StringTable.GetString(2013243611));
-            co.Insert(0, StringTable.GetString(2013246288));
+            categories.Insert(0, StringTable.GetString(2013243611));
+            categories.Insert(0, StringTable.GetString(2013246288));
 
-            dataFeed_CB.Items.AddRange(co.ToArray());
+            dataFeed_CB.Items.AddRange(categories.ToArray());
 
             dataFeed_CB.SelectedIndex = 0;
         }
@@ -1998,9 +1995,9 @@ namespace QualaTra.P123
                     {
                         tableModel1.Rows.Add(new XPTable.Models.Row(new XPTable.Models.Cell[] {
                             new XPTable.Models.Cell(string.Empty, checkedNames.Contains(item.Name)),
-                            new XPTable.Models.Cell(item.Name, (object)item.GetListItem()),
+                            new XPTable.Models.Cell(item.Name, item.GetListItem()),
                             new XPTable.Models.Cell(item.GetItem<String>(StringTable.GetString(2013246231))),
-                            new XPTable.Models.Cell((object)item.GetItem<DateTime>(StringTable.GetString(2013243438))) }));
+                            new XPTable.Models.Cell(item.GetItem<DateTime>(StringTable.GetString(2013243438))) }));
                     }
                 }
             }
@@ -2018,9 +2015,9 @@ namespace QualaTra.P123
                         {
                             tableModel1.Rows.Add(new XPTable.Models.Row(new XPTable.Models.Cell[] {
                                 new XPTable.Models.Cell(string.Empty, checkedNames.Contains(item.Name)),
-                                new XPTable.Models.Cell(item.Name, (object)item.GetListItem()),
+                                new XPTable.Models.Cell(item.Name, item.GetListItem()),
                                 new XPTable.Models.Cell(),
-                                new XPTable.Models.Cell((object)item.GetItem<DateTime>(StringTable.GetString(2013243438))) }));
+                                new XPTable.Models.Cell(item.GetItem<DateTime>(StringTable.GetString(2013243438))) }));
                         }
                     }
                 }
@@ -2032,21 +2029,21 @@ namespace QualaTra.P123
         {
             if (nameFactor_TB.Text.Trim() == String.Empty)
             {
-                DialogResult dr = MessageBox.Show(StringTable.GetString(2013244169), StringTable.GetString(2013247983), MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+                MessageBox.Show(StringTable.GetString(2013244169), StringTable.GetString(2013247983), MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
                 return;
             }
 
             if (formula_TB.Text.Trim() == String.Empty)
             {
-                DialogResult dr = MessageBox.Show(StringTable.GetString(2013244278), StringTable.GetString(2013247983), MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+                MessageBox.Show(StringTable.GetString(2013244278), StringTable.GetString(2013247983), MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
                 return;
             }
 
             if (rbFactor.Checked)
             {
-                P123ItemFactor Fm = new P123ItemFactor(nameFactor_TB.Text, delayFactorCalc_RAD.Checked ? 1 : 0, rbQueryName.Checked ? 0 : rbQueryDescription.Checked ? 1 : 2, formula_TB.Text);
+                P123ItemFactor factor = new P123ItemFactor(nameFactor_TB.Text, delayFactorCalc_RAD.Checked ? 1 : 0, rbQueryName.Checked ? 0 : rbQueryDescription.Checked ? 1 : 2, formula_TB.Text);
 
-                if (!PlugIn.AddP123Item(Fm))
+                if (!PlugIn.AddP123Item(factor))
                 {
                     MessageBox.Show(StringTable.GetString(2013244232), StringTable.GetString(2013247983), MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
                 }
@@ -2057,9 +2054,9 @@ namespace QualaTra.P123
             }
             else
             {
-                P123ItemFormula Fm1 = new P123ItemFormula(nameFactor_TB.Text, delayFactorCalc_RAD.Checked ? 1 : includeEarningsSurprise_eS_RAD.Checked ? 0 : 2, rbQueryName.Checked ? 0 : rbQueryDescription.Checked ? 1 : 2, formula_TB.Text);
+                P123ItemFormula formula = new P123ItemFormula(nameFactor_TB.Text, delayFactorCalc_RAD.Checked ? 1 : includeEarningsSurprise_eS_RAD.Checked ? 0 : 2, rbQueryName.Checked ? 0 : rbQueryDescription.Checked ? 1 : 2, formula_TB.Text);
 
-                if (!PlugIn.AddP123Item(Fm1))
+                if (!PlugIn.AddP123Item(formula))
                 {
                     MessageBox.Show(StringTable.GetString(2013244232), StringTable.GetString(2013247983), MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
                 }
@@ -2088,9 +2085,7 @@ namespace QualaTra.P123
                             _statusLabel.Text = String.Empty;
                         }));
                     }
-                    System.Timers.Timer aTimer = (System.Timers.Timer)source;
-                    aTimer.Stop();
-                    aTimer = null;
+                    ((System.Timers.Timer)source).Stop();
                 }
                 catch (Exception e)
                 {
@@ -2281,7 +2276,7 @@ namespace QualaTra.P123
         private sealed class DownloadCompletion
         {
             public P123 owner;
-            public bool succeeded;
+            public bool stopped;
 
             public void ShowDownloadIdle()
             {
@@ -2289,7 +2284,7 @@ namespace QualaTra.P123
                 owner.startDownload_BT.Enabled = true;
                 owner.bGetMissingTickers.Enabled = true;
 
-                if (succeeded)
+                if (stopped)
                 {
                     owner.networkStatus_TB.Text = StringTable.GetString(2013248273);
                 }
