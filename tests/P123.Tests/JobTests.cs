@@ -17,6 +17,12 @@ namespace P123.Tests
     /// </summary>
     public class JobTests
     {
+        /// <summary>the host starts before a test touches the plug-in, so that its item list is read from the tests' data folder</summary>
+        public JobTests()
+        {
+            Assert.NotNull(Ui.Host);
+        }
+
         #region helpers
         private static DateTime LastSunday()
         {

@@ -16,6 +16,12 @@ namespace P123.Tests
     /// </summary>
     public class RuleTests
     {
+        /// <summary>the host starts before a test touches the plug-in, so that its item list is read from the tests' data folder</summary>
+        public RuleTests()
+        {
+            Assert.NotNull(Ui.Host);
+        }
+
         [Fact]
         public void TickersData_KeepsOneValueADay_AnswersZeroForAnUnknownTicker_StoresByDay()
         {
