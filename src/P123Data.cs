@@ -84,7 +84,7 @@ namespace QualaTra.P123
         {
             if (items != null)
             {
-                int index = items.IndexOf(item); ;
+                int index = items.IndexOf(item);
                 if (index >= 0)
                     return items[index].LastUpdate;
             }

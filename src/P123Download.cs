@@ -67,10 +67,10 @@ namespace QualaTra.P123
         }
 
         //==================================================//
-        public P123Download(AbPluginHost host, Form form1)
+        public P123Download(AbPluginHost host, Form form)
         {
             pluginHost = host;
-            mainForm = form1;
+            mainForm = form;
         }
 
         //==================================================//
@@ -138,7 +138,7 @@ namespace QualaTra.P123
             {
                 isError = false;
                 if (IsLoggedIn())
-                    DownloadData2();
+                    DownloadNext();
                 
                 break;
             }
@@ -300,7 +300,7 @@ namespace QualaTra.P123
 
         //==================================================//
         // Main method to process the download for all the given items.
-        private void DownloadData2()
+        private void DownloadNext()
         {
             try
             {
@@ -370,7 +370,7 @@ namespace QualaTra.P123
                         SetProgress(string.Empty, "Beging next download...", -1, -1);
                 }
                 this.LoadPageComplete -= new LoadPageComplete(OnPageComplete);
-                DownloadData2();
+                DownloadNext();
                 if (SetProgress != null)
                     SetProgress(string.Empty, string.Empty, -1, currPos);
             }
@@ -533,8 +533,7 @@ namespace QualaTra.P123
 
                 if (item is P123ItemRanking)
                 {
-                    int x = ((P123ItemRanking)item).GetRankingId();
-                    strRankId = x.ToString();
+                    strRankId = ((P123ItemRanking)item).GetRankingId().ToString();
                 }
                 Query("http://www.portfolio123.com/app/system-activity?xrankid=" + strRankId + "&skipVersionCheck=y", string.Empty, "post");
 
@@ -543,16 +542,16 @@ namespace QualaTra.P123
                     string temp = "&sort=Perf+Column";
                     if (item is P123ItemFactor)
                     {
-                        P123ItemFactor item1 = (P123ItemFactor)item;
-                        temp = temp + StringTable.GetString(2013248912) + item1.GetRankingType() + StringTable.GetString(2013249004) + item1.GetScope() + StringTable.GetString(2013248988);
-                        temp = temp + StringTable.GetString(2013248983) + item1.GetFormula() + StringTable.GetString(2013248964);
+                        P123ItemFactor factor = (P123ItemFactor)item;
+                        temp = temp + StringTable.GetString(2013248912) + factor.GetRankingType() + StringTable.GetString(2013249004) + factor.GetScope() + StringTable.GetString(2013248988);
+                        temp = temp + StringTable.GetString(2013248983) + factor.GetFormula() + StringTable.GetString(2013248964);
                         temp += StringTable.GetString(2013248820);
                     }
                     else if (item is P123ItemFormula)
                     {
-                        P123ItemFormula item1 = (P123ItemFormula)item;
-                        temp = temp + StringTable.GetString(2013248795) + item1.GetRankingType() + StringTable.GetString(2013248886) + item1.GetName() + StringTable.GetString(2013248871) + item1.GetScope() + StringTable.GetString(2013248988);
-                        temp = temp + StringTable.GetString(2013248836) + item1.GetFormula() + StringTable.GetString(2013248692);
+                        P123ItemFormula formula = (P123ItemFormula)item;
+                        temp = temp + StringTable.GetString(2013248795) + formula.GetRankingType() + StringTable.GetString(2013248886) + formula.GetName() + StringTable.GetString(2013248871) + formula.GetScope() + StringTable.GetString(2013248988);
+                        temp = temp + StringTable.GetString(2013248836) + formula.GetFormula() + StringTable.GetString(2013248692);
                         temp += StringTable.GetString(2013248679);
                     }
                     temp += "&sortPri=High";
@@ -660,7 +659,7 @@ namespace QualaTra.P123
                             {
                                 string symbol = fields[1].Trim();
                                 float price = 0.0F; try { price = (float)Convert.ToDouble(fields[4].Trim(), CultureInfo.InvariantCulture); }
-                                catch (Exception) { General.WriteLine(LogType.File, LogLevel.None, "convert exception:" + fields[4].Trim().ToString()); price = 0; }
+                                catch (Exception) { General.WriteLine(LogType.File, LogLevel.None, "convert exception:" + fields[4].Trim()); price = 0; }
 
                                 if (bStopThread || isAboutToStop)
                                     return;

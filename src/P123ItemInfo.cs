@@ -39,12 +39,12 @@ namespace QualaTra.P123
 		private string dbName;
 		private P123Item p123Item;
 
-		public P123ItemInfo(string dbName1, ListItemsItem item1, P123Item pItem)
+		public P123ItemInfo(string dbName, ListItemsItem listItem, P123Item p123Item)
 		{
 			this.InitializeComponent();
-			this.dbName = dbName1;
-			this.listItem = item1;
-			this.p123Item = pItem;
+			this.dbName = dbName;
+			this.listItem = listItem;
+			this.p123Item = p123Item;
 		}
 
 		protected override void Dispose(bool disposing)
@@ -560,8 +560,7 @@ namespace QualaTra.P123
 
 		private void OnSaveClick(object sender, EventArgs e)
 		{
-			P123Item item = this.p123Item;
-			item.Description = this.textDescription.Text;
+			this.p123Item.Description = this.textDescription.Text;
 			if (this.p123Item is P123ItemFactor)
 			{
 				P123ItemFactor factor = (P123ItemFactor) this.p123Item;

@@ -9,11 +9,11 @@ namespace QualaTra.P123
 {
     public class P123ShortCutDefinition : IDDElement
     {
-        private AbPluginHost abH;
+        private AbPluginHost host;
 
-        public P123ShortCutDefinition(AbPluginHost Host1)
+        public P123ShortCutDefinition(AbPluginHost host)
         {
-            this.abH = Host1;
+            this.host = host;
             WidgetManagement.RegisterShortCut(this);
         }
 
@@ -35,9 +35,7 @@ namespace QualaTra.P123
 
         public List<DragDropClassItem> OnDragWidget(ShortCutWidget widget)
         {
-            List<DragDropClassItem> temp = new List<DragDropClassItem>();
-
-            return temp;
+            return new List<DragDropClassItem>();
         }
 
         public void OnDropWidget(ShortCutWidget destinationWidget, DragDropClassItem item)
@@ -49,9 +47,9 @@ namespace QualaTra.P123
             bool cancel;
             if (isNewItem)
             {
-                P123Item temp1 = PlugIn.P123Items.ShowDialogBoxLoadItem(out cancel);
-                if (temp1 != null)
-                    return new ShortCutWidget(temp1.Name, Resources.GetDownloadBitmap(), "P123", temp1.GetListItem());
+                P123Item item = PlugIn.P123Items.ShowDialogBoxLoadItem(out cancel);
+                if (item != null)
+                    return new ShortCutWidget(item.Name, Resources.GetDownloadBitmap(), "P123", item.GetListItem());
             }
             else
             {
@@ -73,13 +71,10 @@ namespace QualaTra.P123
         {
             if (widget.Data is ListItemsItem)
             {
-                ListItems<P123Item> temp2 = PlugIn.P123Items;
-                ListItemsItemMeta temp3 = temp2.GetMeta((ListItemsItem)widget.Data);
-
-                ListItemsItemMeta temp = temp3;
-                if (temp != null)
+                ListItemsItemMeta meta = PlugIn.P123Items.GetMeta((ListItemsItem)widget.Data);
+                if (meta != null)
                 {
-                    return "P123 name: " + temp.GetItem<string>("Name") + ", last modified: " + this.getShortDate(temp.GetItem<DateTime>("LastChanged"));
+                    return "P123 name: " + meta.GetItem<string>("Name") + ", last modified: " + this.getShortDate(meta.GetItem<DateTime>("LastChanged"));
                 }
                 else
                 {
@@ -94,18 +89,16 @@ namespace QualaTra.P123
 
         private string getShortDate(DateTime d)
         {
-            DateTime now = DateTime.Now;
+            TimeSpan age = DateTime.Now.Subtract(d);
 
-            TimeSpan temp = now.Subtract(d);
-
-            if (temp.Days == 0)
+            if (age.Days == 0)
                 return "Today";
-            if (temp.Days == 1)
+            if (age.Days == 1)
                 return "Yesterday";
-            else if (temp.Days > 1000)
+            else if (age.Days > 1000)
                 return string.Empty;
             else
-                return temp.Days + " days ago";
+                return age.Days + " days ago";
         }
 
         /// <summary>
@@ -115,43 +108,43 @@ namespace QualaTra.P123
         /// <returns></returns>
         public List<MenuItemWidget> OnRequestMenuItems()
         {
-            List<MenuItemWidget> temp = new List<MenuItemWidget>();
+            List<MenuItemWidget> items = new List<MenuItemWidget>();
 
-            temp.Add(new MenuItemWidget("Add in new chart", null, new EventHandler(OnNewChart)));
-            temp.Add(new MenuItemWidget("Add in existing chart", null, new EventHandler(OnExistingChart)));
-            return temp;
+            items.Add(new MenuItemWidget("Add in new chart", null, new EventHandler(OnNewChart)));
+            items.Add(new MenuItemWidget("Add in existing chart", null, new EventHandler(OnExistingChart)));
+            return items;
         }
 
         private void OnNewChart(object sender, EventArgs e)
         {
-            ShortCutWidget temp2 = (ShortCutWidget)sender;
+            ShortCutWidget widget = (ShortCutWidget)sender;
 
-            P123Item temp = this.GetP123Item(temp2.Data);
-            if (temp != null)
+            P123Item item = this.GetP123Item(widget.Data);
+            if (item != null)
             {
-                string tempName = temp.GetName();
+                string name = item.GetName();
                 string blockData = "<PLUGIN><PLUGIN_NAME>" + "P123" + "</PLUGIN_NAME><DATA>" +
-                                    tempName + "</DATA><LINKED_DATA>" + tempName + "</LINKED_DATA><NAME>" +
-                                    tempName + "</NAME><ITEM_TYPE>CHART_LAYOUT_P123</ITEM_TYPE></PLUGIN>";
+                                    name + "</DATA><LINKED_DATA>" + name + "</LINKED_DATA><NAME>" +
+                                    name + "</NAME><ITEM_TYPE>CHART_LAYOUT_P123</ITEM_TYPE></PLUGIN>";
 
-                this.abH.AddNewChart(null, tempName, blockData);
+                this.host.AddNewChart(null, name, blockData);
             }
         }
 
         private void OnExistingChart(object sender, EventArgs e)
         {
-            ShortCutWidget temp2 = (ShortCutWidget)sender;
+            ShortCutWidget widget = (ShortCutWidget)sender;
 
-            P123Item temp = this.GetP123Item(temp2.Data);
-            if (temp != null)
+            P123Item item = this.GetP123Item(widget.Data);
+            if (item != null)
             {
-                string tempName = temp.GetName();
+                string name = item.GetName();
                 string blockData = "<PLUGIN><PLUGIN_NAME>" + "P123" + "</PLUGIN_NAME><DATA>" +
-                                    tempName + "</DATA><LINKED_DATA>" + tempName + "</LINKED_DATA><NAME>" +
-                                    tempName + "</NAME><ITEM_TYPE>CHART_LAYOUT_P123</ITEM_TYPE></PLUGIN>";
+                                    name + "</DATA><LINKED_DATA>" + name + "</LINKED_DATA><NAME>" +
+                                    name + "</NAME><ITEM_TYPE>CHART_LAYOUT_P123</ITEM_TYPE></PLUGIN>";
 
-                this.abH.AddNewPane(this.abH.GetSelectedChartId(),
-                                    -1, tempName, blockData);
+                this.host.AddNewPane(this.host.GetSelectedChartId(),
+                                    -1, name, blockData);
             }
         }
         #endregion

@@ -17,7 +17,7 @@ namespace QualaTra.P123
 
         #region Private Variables
         private string pluginFileName;
-        private AbPluginHost abh;
+        private AbPluginHost host;
         #endregion
 
         #region Constructor
@@ -43,8 +43,7 @@ namespace QualaTra.P123
 
         public static bool AddP123Item(P123Item item)
         {
-            bool temp = P123Items.AddItem(item);
-            return temp;
+            return P123Items.AddItem(item);
         }
 
         internal static void UpdateP123Item(P123Item item)
@@ -54,8 +53,7 @@ namespace QualaTra.P123
 
         public static bool RemoveP123Item(ListItemsItem item)
         {
-            bool temp = P123Items.RemoveItem(item);
-            return temp;
+            return P123Items.RemoveItem(item);
         }
 
 
@@ -72,9 +70,7 @@ namespace QualaTra.P123
         }
         public static bool IsP123NameExist(ListItemsItem item)
         {
-            ListItems<P123Item> temp = P123Items;
-            
-            if (temp.GetItem(item) != null)
+            if (P123Items.GetItem(item) != null)
                 return true;
             return false;
         }
@@ -103,13 +99,13 @@ namespace QualaTra.P123
         {
             get
             {
-                return this.abh;
+                return this.host;
             }
             set
             {
-                this.abh = value;
-                this.abh.RegisterInMenu(this, "P123", DefinedParentMenuName.MENU_PLUGIN, true);
-                P123ShortCutDefinition temp = new P123ShortCutDefinition(this.abh);
+                this.host = value;
+                this.host.RegisterInMenu(this, "P123", DefinedParentMenuName.MENU_PLUGIN, true);
+                new P123ShortCutDefinition(this.host);
             }
         }
 
@@ -133,27 +129,27 @@ namespace QualaTra.P123
 
         public override DockContent ShowForm(string persistantString, string windowName)
         {
-            DockContent TempForm = null;
+            DockContent form = null;
 
             if (persistantString != null)
             {
                 switch (persistantString)
                 {
                     case "GallaRel.Test":
-                        TempForm = new P123();
+                        form = new P123();
                     break;
                 }
             }
 
-            if (TempForm != null)
+            if (form != null)
             {
-                TempForm.Tag = this;
-                TempForm.Text = "P123";
-                p123 = (P123)TempForm;
-                p123.SetAbPluginHost(this.abh);
+                form.Tag = this;
+                form.Text = "P123";
+                p123 = (P123)form;
+                p123.SetAbPluginHost(this.host);
             }
 
-            return TempForm;
+            return form;
         }
 
         public override DockContent ShowWindow(string windowsName)
@@ -161,12 +157,12 @@ namespace QualaTra.P123
             if (p123 == null)
             {
                 p123 = new P123();
-                p123.SetAbPluginHost(this.abh);
+                p123.SetAbPluginHost(this.host);
             }
             else if (p123.IsDisposed)
             {
                 p123 = new P123();
-                p123.SetAbPluginHost(this.abh);
+                p123.SetAbPluginHost(this.host);
             }
 
             p123.Tag = this;

@@ -139,7 +139,7 @@ namespace QualaTra.P123
                 tableHeader = TableDatabase.GetDatabaseHeader(this.fieldname);
                 if (tableHeader == null)
                 {
-                    KeyValuePair<bool, string> result = TableDatabase.CreateDatabase(new DatabaseFields(DatabaseHeader.CreateDatabaseHeader(this.fieldname, DatabaseType.DAILY)), false);
+                    TableDatabase.CreateDatabase(new DatabaseFields(DatabaseHeader.CreateDatabaseHeader(this.fieldname, DatabaseType.DAILY)), false);
                     tableHeader = TableDatabase.GetDatabaseHeader(this.fieldname);
                 }
 
@@ -173,13 +173,13 @@ namespace QualaTra.P123
                         // add tickers if needed
                         if (P123.Data.IsAddTickers)
                         {
-                            List<string> temp = new List<string>();
+                            List<string> missingTickers = new List<string>();
                             foreach (string ticker in this.tickers.Keys)
                             {
                                 if (TickerManagement.IsTickerExist(ticker) == false)
-                                    temp.Add(ticker);
+                                    missingTickers.Add(ticker);
                             }
-                            TickerDataBuilder.AddTickerList(temp);
+                            TickerDataBuilder.AddTickerList(missingTickers);
                         }
 
                         foreach (string ticker in this.tickers.Keys)
@@ -197,11 +197,11 @@ namespace QualaTra.P123
                                 }
                                 fields.UpdateFieldData(fieldname, dates.ToArray(), data.ToArray(), true);
 
-                                AddToDataTableProgressEventArgs e1 = new AddToDataTableProgressEventArgs((string)ticker, false);
+                                AddToDataTableProgressEventArgs e1 = new AddToDataTableProgressEventArgs(ticker, false);
                                 if (TableDatabase.InsertInDatabase(cnn, fields, tickerUseTransaction: false, ticker: ticker, fieldName: fieldname, beforeClearMode: false) == true)
                                 {
                                     count++;
-                                    tickersAdded.Add((string)ticker);
+                                    tickersAdded.Add(ticker);
                                     if (this.AddToDataTableProgress != null)
                                         this.AddToDataTableProgress(this, e1);
                                 }
@@ -216,7 +216,7 @@ namespace QualaTra.P123
                             }
                             catch (Exception ex)
                             {
-                                AddToDataTableProgressEventArgs e2 = new AddToDataTableProgressEventArgs((string)ticker, true);
+                                AddToDataTableProgressEventArgs e2 = new AddToDataTableProgressEventArgs(ticker, true);
 
                                 General.WriteException(LogLevel.ERROR, ex);
                                 if (this.AddToDataTableProgress != null)
