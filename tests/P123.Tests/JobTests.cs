@@ -31,7 +31,7 @@ namespace P123.Tests
         #endregion
 
         [Fact]
-        public void Job01_Load_RegistersMenuEntryAndShortcutType()
+        public void Load_RegistersMenuEntryAndShortcutType()
         {
             List<string> plugins = Ui.Get(() => Ui.Field<ToolStripMenuItem>(Ui.Host, "pluginMenu").DropDownItems.Cast<ToolStripItem>().Select(i => i.Text).ToList());
             List<string> shortcuts = Ui.Get(() => Ui.Field<ToolStripMenuItem>(Ui.Host, "shortCutMenu").DropDownItems.Cast<ToolStripItem>().Select(i => i.Text).ToList());
@@ -41,7 +41,7 @@ namespace P123.Tests
         }
 
         [Fact]
-        public void Job02_OpenWindow_DocksRightWithReadableTabs_AndLayoutRestoreOpensIt()
+        public void OpenWindow_DocksRightWithReadableTabs_AndLayoutRestoreOpensIt()
         {
             QualaTra.P123.P123 window = Ui.OpenWindow();
 
@@ -59,7 +59,7 @@ namespace P123.Tests
         }
 
         [Fact]
-        public void Job03_Options_SavedByTheHostAndOnClose_RestoredNextStart()
+        public void Options_SavedByTheHostAndOnClose_RestoredNextStart()
         {
             Ui.OpenWindow();
             Ui.Do(() =>
@@ -88,7 +88,7 @@ namespace P123.Tests
         }
 
         [Fact]
-        public void Job04_Rankings_ListedAfterLogin_WrongLoginShowsTheFailure()
+        public void Rankings_ListedAfterLogin_WrongLoginShowsTheFailure()
         {
             Ui.OpenLoggedIn();
             Func<List<string>> nodes = () => Ui.Get(() => Ui.Control<TreeView>("tvRankings").Nodes.Cast<TreeNode>().Select(n => n.Text).ToList());
@@ -129,7 +129,7 @@ namespace P123.Tests
         }
 
         [Fact]
-        public void Job05_QuickAdd_AddsTheCheckedRanking_WarnsOnEmptyOrExistingName()
+        public void QuickAdd_AddsTheCheckedRanking_WarnsOnEmptyOrExistingName()
         {
             Ui.OpenLoggedIn();
             Ui.Do(() => Ui.Control<TextBox>("quickName_TB").Text = " ");
@@ -150,7 +150,7 @@ namespace P123.Tests
         }
 
         [Fact]
-        public void Job06_CustomFormula_CatalogueFillsTheFields_SearchFindsTheNext_AddMakesItems()
+        public void CustomFormula_CatalogueFillsTheFields_SearchFindsTheNext_AddMakesItems()
         {
             QualaTra.P123.P123 window = Ui.OpenWindow();
             FundFactorsClass funds = Ui.Field<FundFactorsClass>(window, "_Funds");
@@ -191,7 +191,7 @@ namespace P123.Tests
         }
 
         [Fact]
-        public void Job07_DownloadList_FiltersByType_SelectsAndDeselectsAll()
+        public void DownloadList_FiltersByType_SelectsAndDeselectsAll()
         {
             PlugIn.AddP123Item(new P123ItemFactor("List factor", 1, 0, "ROE%TTM"));
             PlugIn.AddP123Item(new P123ItemFormula("List formula", 0, 1, "Close(0)"));
@@ -215,7 +215,7 @@ namespace P123.Tests
         }
 
         [Fact]
-        public void Job08_Download_StoresTheValuesOfEverySundayForEveryTicker()
+        public void Download_StoresTheValuesOfEverySundayForEveryTicker()
         {
             Ui.OpenLoggedIn();
             P123ItemFactor item = new P123ItemFactor("Download factor", 1, 0, "ROE%TTM");
@@ -259,7 +259,7 @@ namespace P123.Tests
         }
 
         [Fact]
-        public void Job09_GetMissing_DownloadsOnlyTheSundaysAfterLastUpdate_SaysWhenAllAreUpToDate()
+        public void GetMissing_DownloadsOnlyTheSundaysAfterLastUpdate_SaysWhenAllAreUpToDate()
         {
             Ui.OpenLoggedIn();
             DateTime sunday = LastSunday();
@@ -283,7 +283,7 @@ namespace P123.Tests
         }
 
         [Fact]
-        public void Job10_ItemInfo_ShowsAndSavesTheItem_DeleteRemovesItAndItsDatabase()
+        public void ItemInfo_ShowsAndSavesTheItem_DeleteRemovesItAndItsDatabase()
         {
             P123ItemFormula item = new P123ItemFormula("Info formula", 2, 1, "Close(0)");
             PlugIn.AddP123Item(item);
@@ -324,7 +324,7 @@ namespace P123.Tests
         }
 
         [Fact]
-        public void Job11_ManageCategories_OpensTheHostDialog_ItsCategoriesFilterTheList()
+        public void ManageCategories_OpensTheHostDialog_ItsCategoriesFilterTheList()
         {
             PlugIn.AddP123Item(new P123ItemFactor("Category factor", 1, 0, "Beta3Y"));
             Ui.OpenWindow();
@@ -349,7 +349,7 @@ namespace P123.Tests
         }
 
         [Fact]
-        public void Job12_Tutorial_OpensTheHostTutorialForP123()
+        public void Tutorial_OpensTheHostTutorialForP123()
         {
             Ui.OpenWindow();
             Ui.Click("tutorial_BT");
@@ -359,7 +359,7 @@ namespace P123.Tests
         }
 
         [Fact]
-        public void Job13_Shortcut_PicksAnItem_TellsItsInfo_AddsItInNewAndExistingChart()
+        public void Shortcut_PicksAnItem_TellsItsInfo_AddsItInNewAndExistingChart()
         {
             PlugIn.AddP123Item(new P123ItemRanking("Shortcut ranking", 104));
             AbWidget widget = null;
@@ -383,7 +383,7 @@ namespace P123.Tests
         }
 
         [Fact]
-        public void Job14_StaticApi_AddsFindsListsUpdatesAndRemovesItems()
+        public void StaticApi_AddsFindsListsUpdatesAndRemovesItems()
         {
             P123ItemFactor item = new P123ItemFactor("Api factor", 0, 2, "Pr2SalesTTM");
             ListItemsItem listItem = item.GetListItem();
