@@ -539,24 +539,24 @@ namespace QualaTra.P123
 
                 if (item is P123ItemRanking == false)
                 {
-                    string temp = "&sort=Perf+Column";
+                    string parameters = "&sort=Perf+Column";
                     if (item is P123ItemFactor)
                     {
                         P123ItemFactor factor = (P123ItemFactor)item;
-                        temp = temp + StringTable.GetString(2013248912) + factor.GetRankingType() + StringTable.GetString(2013249004) + factor.GetScope() + StringTable.GetString(2013248988);
-                        temp = temp + StringTable.GetString(2013248983) + factor.GetFormula() + StringTable.GetString(2013248964);
-                        temp += StringTable.GetString(2013248820);
+                        parameters = parameters + StringTable.GetString(2013248912) + factor.GetRankingType() + StringTable.GetString(2013249004) + factor.GetScope() + StringTable.GetString(2013248988);
+                        parameters = parameters + StringTable.GetString(2013248983) + factor.GetFormula() + StringTable.GetString(2013248964);
+                        parameters += StringTable.GetString(2013248820);
                     }
                     else if (item is P123ItemFormula)
                     {
                         P123ItemFormula formula = (P123ItemFormula)item;
-                        temp = temp + StringTable.GetString(2013248795) + formula.GetRankingType() + StringTable.GetString(2013248886) + formula.GetName() + StringTable.GetString(2013248871) + formula.GetScope() + StringTable.GetString(2013248988);
-                        temp = temp + StringTable.GetString(2013248836) + formula.GetFormula() + StringTable.GetString(2013248692);
-                        temp += StringTable.GetString(2013248679);
+                        parameters = parameters + StringTable.GetString(2013248795) + formula.GetRankingType() + StringTable.GetString(2013248886) + formula.GetName() + StringTable.GetString(2013248871) + formula.GetScope() + StringTable.GetString(2013248988);
+                        parameters = parameters + StringTable.GetString(2013248836) + formula.GetFormula() + StringTable.GetString(2013248692);
+                        parameters += StringTable.GetString(2013248679);
                     }
-                    temp += "&sortPri=High";
-                    temp = temp.Replace("%", "%25");
-                    Query("http://www.portfolio123.com/app/system-activity?xrankid=" + strRankId + "&xTitle=custom+title", StringTable.GetString(2013248713) + temp, "post");
+                    parameters += "&sortPri=High";
+                    parameters = parameters.Replace("%", "%25");
+                    Query("http://www.portfolio123.com/app/system-activity?xrankid=" + strRankId + "&xTitle=custom+title", StringTable.GetString(2013248713) + parameters, "post");
                 }
 
                 String strDate = pair.Value.Month + "%2F" + pair.Value.Day + "%2F" + pair.Value.Year;

@@ -1780,10 +1780,10 @@ namespace QualaTra.P123
             {
                 if (lbCatList.SelectedIndex >= 0)
                 {
-                    FundCategory meta = (FundCategory)lbCatList.Items[lbCatList.SelectedIndex];
+                    FundCategory category = (FundCategory)lbCatList.Items[lbCatList.SelectedIndex];
 
                     lstResult.Items.Clear();
-                    foreach (FundFactor factor in meta.List)
+                    foreach (FundFactor factor in category.List)
                     {
                         lstResult.Items.Add(factor);
                     }
