@@ -404,7 +404,8 @@ namespace QualaTra.P123
                         dataList.AddToDataTableProgress += new AddToDataTableProgressEventHandler(dataList_AddToDataTableProgress);
                         dataList.AddToDataTable();
                         dataList.AddToDataTableProgress -= new AddToDataTableProgressEventHandler(dataList_AddToDataTableProgress);
-                        downloadList[currPos - 1].Key.SetLastUpdateIfNewer(dataList.LastDownloadedDate);
+                        if (!bStopThread)
+                            downloadList[currPos - 1].Key.SetLastUpdateIfNewer(dataList.LastDownloadedDate);
                         downloadList[currPos - 1].Key.SerializeItem();
                     }
                 }
@@ -468,6 +469,8 @@ namespace QualaTra.P123
                 isError = true;
                 if (SetProgress != null)
                     SetProgress(StringTable.GetString(2013248338), "Date: " + header.date.ToShortDateString(), -1, -1);
+                this.LoadPageProgress -= new LoadPageProgress(GetDataProgress);
+                this.LoadPageComplete -= new LoadPageComplete(OnDownloadComplete);
                 return;
             }
 

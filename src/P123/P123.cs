@@ -17,8 +17,8 @@ namespace QualaTra.P123
         #region Private Variables
         [DllImport("User32.Dll", EntryPoint = "SendMessage")]
         private static extern int SendMessage(int hWnd, int msg, int wParam, int lParam);
-        public const int PBM_SETBARCOLOR = 8193;
-        public const int PBM_SETBKCOLOR = 1033;
+        public const int PBM_SETBARCOLOR = 1033;
+        public const int PBM_SETBKCOLOR = 8193;
 
         private IContainer components;
 
@@ -1670,7 +1670,7 @@ namespace QualaTra.P123
             }
             catch (Exception)
             {
-                return String.Empty;
+                throw;
             }
             finally
             {
@@ -1921,6 +1921,12 @@ namespace QualaTra.P123
                 {
                     General.WriteLine(LogType.Log, LogLevel.Error, e.ToString());
                     _Prc = 0;
+                    if (!IsDisposed)
+                        this.BeginInvoke((MethodInvoker)(() =>
+                        {
+                            tvRankings.Nodes.Add(e.Message);
+                            btnAskRanking_BT.Enabled = true;
+                        }));
                 }
 
             });
@@ -2016,7 +2022,7 @@ namespace QualaTra.P123
                             tableModel1.Rows.Add(new XPTable.Models.Row(new XPTable.Models.Cell[] {
                                 new XPTable.Models.Cell(string.Empty, checkedNames.Contains(item.Name)),
                                 new XPTable.Models.Cell(item.Name, item.GetListItem()),
-                                new XPTable.Models.Cell(),
+                                new XPTable.Models.Cell(sInfo2),
                                 new XPTable.Models.Cell(item.GetItem<DateTime>(StringTable.GetString(2013243438))) }));
                         }
                     }
@@ -2085,7 +2091,7 @@ namespace QualaTra.P123
                             _statusLabel.Text = String.Empty;
                         }));
                     }
-                    ((System.Timers.Timer)source).Stop();
+                    ((System.Timers.Timer)source).Dispose();
                 }
                 catch (Exception e)
                 {

@@ -88,7 +88,7 @@ namespace P123.Tests
         }
 
         [Fact]
-        public void Rankings_ListedAfterLogin_WrongLoginShowsTheFailure()
+        public void Rankings_ListedAfterLogin_WrongLoginOrNoSiteShowsTheFailure()
         {
             Ui.OpenLoggedIn();
             Func<List<string>> nodes = () => Ui.Get(() => Ui.Control<TreeView>("tvRankings").Nodes.Cast<TreeNode>().Select(n => n.Text).ToList());
@@ -126,6 +126,15 @@ namespace P123.Tests
             Ui.WaitFor(() => Ui.Control<Button>("btnAskRanking_BT").Enabled, "the rankings to load");
 
             Assert.Equal("Wrong login or password.", nodes()[1]);
+
+            // the site unreachable: the login is not taken for done, and the rankings can be asked again
+            Ui.WithNetworkDown(address => true, () =>
+            {
+                Ui.Do(() => Ui.Press("btnAskRanking_BT"));
+                Ui.WaitFor(() => Ui.Control<Button>("btnAskRanking_BT").Enabled, "the rankings to load");
+            });
+            Assert.Equal(3, nodes().Count);
+            Assert.Equal("Logging in...", nodes()[1]);
         }
 
         [Fact]
@@ -204,6 +213,7 @@ namespace P123.Tests
             {
                 Ui.Do(() => Ui.Control<ComboBox>("statusFilter_CB").SelectedIndex = type);
                 Assert.Equal(new[] { ours[type - 1] }, Ui.Rows().Intersect(ours));
+                Assert.Equal(Ui.Get(() => (string)Ui.Control<ComboBox>("statusFilter_CB").SelectedItem), Ui.Get(() => Ui.Control<XPTable.Models.TableModel>("tableModel1").Rows.Cast<XPTable.Models.Row>().First(r => r.Cells[1].Text == ours[type - 1]).Cells[2].Text));
             }
 
             Ui.Do(() => Ui.Control<ComboBox>("statusFilter_CB").SelectedIndex = 0);
@@ -256,6 +266,19 @@ namespace P123.Tests
             });
             Assert.Equal(new[] { new DateTime(2024, 1, 7) }, Ui.Stored("CE_Download_broken", Ui.Site.Tickers[0].Key).Keys);
             Assert.Equal(new DateTime(2024, 1, 7), broken.LastUpdate.Date);
+
+            // the network down for the first Sunday's table: the next table is told downloaded once
+            List<string> downloaded = new List<string>();
+            Ui.WithNetworkDown(address => Uri.UnescapeDataString(address.Query).Contains("R=1/7/2024"), () =>
+            {
+                Ui.Do(() =>
+                {
+                    Ui.Press("startDownload_BT");
+                    Ui.Control<P123Download>("_downloader").SetProgress += (text, detail, maximum, value) => { if (text.StartsWith("Downloaded item: ")) downloaded.Add(detail); };
+                });
+                Ui.WaitFor(() => Ui.Control<TextBox>("networkStatus_TB").Text == "Downloading completed. With errors.", "the download to end");
+            });
+            Assert.Equal(new[] { "Downloaded date: " + new DateTime(2024, 1, 14).ToShortDateString() }, downloaded);
         }
 
         [Fact]

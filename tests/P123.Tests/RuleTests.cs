@@ -23,7 +23,7 @@ namespace P123.Tests
         }
 
         [Fact]
-        public void TickersData_KeepsOneValueADay_AnswersZeroForAnUnknownTicker_StoresByDay()
+        public void TickersData_KeepsOneValueADay_AnswersZeroForAnUnknownTicker_StoresByDay_OrNothingWhenCancelled()
         {
             Ui.OpenLoggedIn();
             TickersData data = new TickersData();
@@ -42,6 +42,16 @@ namespace P123.Tests
             Assert.Equal(new[] { new DateTime(2024, 1, 7), new DateTime(2024, 1, 14) }, stored.Keys);
             Assert.Equal(new[] { 2.5, 3.0 }, stored.Values.Select(Convert.ToDouble));
             Assert.True(TickerManagement.IsTickerExist("AAA"));
+
+            // cancelled while storing: nothing is stored, and no ticker is told to have new data
+            TickersData cancelled = new TickersData();
+            cancelled["CCA", new DateTime(2024, 1, 7)] = 1f;
+            cancelled["CCB", new DateTime(2024, 1, 7)] = 2f;
+            cancelled.FieldName = "CE_Cancelled";
+            cancelled.AddToDataTableProgress += (sender, e) => e.IsCancel = e.Symbol == "CCB";
+            cancelled.AddToDataTable();
+            Assert.Empty(Ui.Stored("CE_Cancelled", "CCA"));
+            Assert.Contains("New data for CE_Cancelled CE_Cancelled: 0 ticker(s)", File.ReadAllText(Path.Combine(Ui.DataFolder, "QualaTra.log")));
         }
 
         [Fact]

@@ -212,7 +212,10 @@ namespace QualaTra.P123
                                 }
 
                                 if (e1.IsCancel)
+                                {
+                                    tickersAdded.Clear();
                                     return;
+                                }
                             }
                             catch (Exception ex)
                             {
@@ -223,7 +226,10 @@ namespace QualaTra.P123
                                     this.AddToDataTableProgress(this, e2);
 
                                 if (e2.IsCancel)
+                                {
+                                    tickersAdded.Clear();
                                     return;
+                                }
                             }
                         }                        
 
