@@ -464,20 +464,18 @@ namespace QualaTra.P123
         // To handle the end of a single page download
         private void OnDownloadComplete(DownloadedContentHeader header, bool bError)
         {
+            this.LoadPageProgress -= new LoadPageProgress(GetDataProgress);
+            this.LoadPageComplete -= new LoadPageComplete(OnDownloadComplete);
             if (bError)
             {
                 isError = true;
                 if (SetProgress != null)
                     SetProgress(StringTable.GetString(2013248338), "Date: " + header.date.ToShortDateString(), -1, -1);
-                this.LoadPageProgress -= new LoadPageProgress(GetDataProgress);
-                this.LoadPageComplete -= new LoadPageComplete(OnDownloadComplete);
                 return;
             }
 
             if (SetProgress != null)
                 SetProgress(StringTable.GetString(2013248165) + header.item.GetName(), StringTable.GetString(2013248131) + header.date.ToShortDateString(), -1, -1);
-            this.LoadPageProgress -= new LoadPageProgress(GetDataProgress);
-            this.LoadPageComplete -= new LoadPageComplete(OnDownloadComplete);
         }
 
         //==================================================//

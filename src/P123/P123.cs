@@ -1668,10 +1668,6 @@ namespace QualaTra.P123
                 readStream = new StreamReader(respStream);
                 return readStream.ReadToEnd();
             }
-            catch (Exception)
-            {
-                throw;
-            }
             finally
             {
                 if (dataStream != null)

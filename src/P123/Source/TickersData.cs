@@ -169,6 +169,7 @@ namespace QualaTra.P123
                     using (System.Data.SQLite.SQLiteTransaction transaction = cnn.BeginTransaction())
                     {
                         int count = 0;
+                        List<string> tickersInserted = new List<string>();
                         
                         // add tickers if needed
                         if (P123.Data.IsAddTickers)
@@ -201,7 +202,7 @@ namespace QualaTra.P123
                                 if (TableDatabase.InsertInDatabase(cnn, fields, tickerUseTransaction: false, ticker: ticker, fieldName: fieldname, beforeClearMode: false) == true)
                                 {
                                     count++;
-                                    tickersAdded.Add(ticker);
+                                    tickersInserted.Add(ticker);
                                     if (this.AddToDataTableProgress != null)
                                         this.AddToDataTableProgress(this, e1);
                                 }
@@ -212,10 +213,7 @@ namespace QualaTra.P123
                                 }
 
                                 if (e1.IsCancel)
-                                {
-                                    tickersAdded.Clear();
                                     return;
-                                }
                             }
                             catch (Exception ex)
                             {
@@ -226,14 +224,12 @@ namespace QualaTra.P123
                                     this.AddToDataTableProgress(this, e2);
 
                                 if (e2.IsCancel)
-                                {
-                                    tickersAdded.Clear();
                                     return;
-                                }
                             }
                         }                        
 
                         transaction.Commit();
+                        tickersAdded.AddRange(tickersInserted);
                     }
                 }
 
